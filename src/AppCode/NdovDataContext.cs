@@ -38,6 +38,7 @@ namespace Prireto.Integration.NDOV.DataAccess.PostgreSQL.AppCode
         public DbSet<Stop> Stops { get; set; }
         public DbSet<StopTime> StopTimes { get; set; }
         public DbSet<VehicleStatus> VehicleStatusList { get; set; }
+        public DbSet<ElevatorDealStatusLog> ElevatorDealStatusLogs { get; set; }
 
         public NdovDataContext(IDataContextRegistry dataContextRegistry
             , string connectionString

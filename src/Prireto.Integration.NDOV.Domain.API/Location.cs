@@ -1,0 +1,6 @@
+namespace Prireto.Integration.NDOV.Domain.API;
+
+/// <summary>
+/// A WGS84 position in degrees.
+/// </summary>
+public record Location(double Latitude, double Longitude);

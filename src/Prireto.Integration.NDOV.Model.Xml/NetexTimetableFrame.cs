@@ -1,0 +1,3 @@
+namespace Prireto.Integration.NDOV.Model.Xml;
+
+public class NetexTimetableFrame : NetexFrame;
