@@ -28,6 +28,8 @@ public static class RawStopMonitoringExtensions
             StopLongitude = thisItem.StopLongitude,
             StopSequence = thisItem.StopSequence,
             RecordedAt = thisItem.RecordedAt,
+            ExpectedArrivalDate = thisItem.ExpectedArrivalDate,
+            AimedArrivalDate = thisItem.AimedArrivalDate,
             ExpectedDepartureDate = thisItem.ExpectedDepartureDate,
             AimedDepartureDate = thisItem.AimedDepartureDate,
             VehicleLabel = thisItem.VehicleLabel,

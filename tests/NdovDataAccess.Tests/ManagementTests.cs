@@ -9,8 +9,8 @@ public class ManagementTests(DatabaseFixture db) : IClassFixture<DatabaseFixture
     {
         db.Management.CreateAllStructures();
 
-        Assert.Equal(22L, db.Scalar(Objects));
-        Assert.Equal(1L, db.Scalar("SELECT count(*) FROM pg_proc p JOIN pg_namespace n ON n.oid = p.pronamespace WHERE n.nspname = 'ndov'"));
+        Assert.Equal(29L, db.Scalar(Objects));
+        Assert.Equal(5L, db.Scalar("SELECT count(*) FROM pg_proc p JOIN pg_namespace n ON n.oid = p.pronamespace WHERE n.nspname = 'ndov'"));
     }
 
     [Fact]
@@ -20,7 +20,7 @@ public class ManagementTests(DatabaseFixture db) : IClassFixture<DatabaseFixture
         Assert.Null(db.Scalar("SELECT to_regnamespace('ndov')::text"));
 
         db.Management.CreateAllStructures();
-        Assert.Equal(22L, db.Scalar(Objects));
+        Assert.Equal(29L, db.Scalar(Objects));
     }
 
     [Fact]
