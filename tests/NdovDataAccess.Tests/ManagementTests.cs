@@ -39,7 +39,10 @@ public class ManagementTests(DatabaseFixture db) : IClassFixture<DatabaseFixture
     {
         db.Management.CreateAllStructures();
         db.Management.RemoveAllData();
-        db.Execute("INSERT INTO ndov.agency VALUES ('QBUZZ', 'Qbuzz, Groningen'); INSERT INTO ndov.shape VALUES ('p1', 1, 53.2, 6.5, 0), ('p1', 2, 53.21, 6.51, 1234.5)");
+        db.Execute("""
+            INSERT INTO ndov.agency VALUES ('QBUZZ', 'Qbuzz, Groningen'); INSERT INTO ndov.shape VALUES ('p1', 1, 53.2, 6.5, 0), ('p1', 2, 53.21, 6.51, 1234.5);
+            INSERT INTO ndov.unitmessage VALUES (7, now()); INSERT INTO ndov.elevator_dealstatus VALUES (8); INSERT INTO ndov.unitmessage_elevator_dealstatus VALUES (7, 8);
+            """);
         var directory = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
 
         db.Management.ExportAllData(directory);
@@ -49,12 +52,14 @@ public class ManagementTests(DatabaseFixture db) : IClassFixture<DatabaseFixture
         Assert.Equal(db.Scalar("SELECT count(*) FROM pg_tables WHERE schemaname = 'ndov'"), (long)Directory.GetFiles(directory).Length);
         Assert.Equal("Qbuzz, Groningen", db.Scalar("SELECT name FROM ndov.agency WHERE id = 'QBUZZ'"));
         Assert.Equal(1234.5, db.Scalar("SELECT distance_traveled FROM ndov.shape WHERE sequence = 2"));
+        Assert.Equal(7L, db.Scalar("SELECT unitmessage_id FROM ndov.unitmessage_elevator_dealstatus WHERE elevator_dealstatus_id = 8"));
     }
 
     [Fact]
     public async Task CleanupOldData_DeletesOldRowsAndOldPartitions()
     {
         db.Management.CreateAllStructures();
+        db.Management.RemoveAllData();
         db.Execute("""
             INSERT INTO ndov.elevator_deal_status_logs (log_date_time) VALUES (now() - interval '7 months'), (now() - interval '1 month');
             INSERT INTO ndov.unitmessage VALUES (1, now() - interval '7 months'), (2, now() - interval '5 months');

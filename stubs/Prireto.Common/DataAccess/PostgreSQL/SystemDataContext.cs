@@ -64,10 +64,10 @@ public class SystemDataContext(IDataContextRegistry dataContextRegistry, string 
 
     public void ImportAllData(string schemaName, string inputDir)
     {
-        foreach (var file in Directory.GetFiles(inputDir, "*.csv").Order())
+        foreach (var table in Tables(schemaName).Where(t => File.Exists(Path.Combine(inputDir, t + ".csv"))))
         {
-            using var writer = Connection.BeginTextImport($"COPY {Quote(schemaName)}.{Quote(Path.GetFileNameWithoutExtension(file))} FROM STDIN (FORMAT csv, HEADER)");
-            writer.Write(File.ReadAllText(file));
+            using var writer = Connection.BeginTextImport($"COPY {Quote(schemaName)}.{Quote(table)} FROM STDIN (FORMAT csv, HEADER)");
+            writer.Write(File.ReadAllText(Path.Combine(inputDir, table + ".csv")));
         }
     }
 
@@ -79,12 +79,22 @@ public class SystemDataContext(IDataContextRegistry dataContextRegistry, string 
     }
 
     /// <summary>
-    /// The tables of the schema, partitioned ones counted once as their parent.
+    /// The tables of the schema, partitioned ones counted once as their parent, each after the
+    /// tables its foreign keys reference.
     /// </summary>
     private List<string> Tables(string schemaName)
     {
         using var command = new NpgsqlCommand(
-            "SELECT c.relname FROM pg_class c JOIN pg_namespace n ON n.oid = c.relnamespace WHERE n.nspname = @schema AND c.relkind IN ('r', 'p') AND NOT c.relispartition ORDER BY c.relname",
+            """
+            WITH RECURSIVE tables AS (
+                SELECT c.oid, c.relname FROM pg_class c JOIN pg_namespace n ON n.oid = c.relnamespace WHERE n.nspname = @schema AND c.relkind IN ('r', 'p') AND NOT c.relispartition),
+            levels AS (
+                SELECT oid, 0 AS level FROM tables
+                UNION ALL
+                SELECT f.conrelid, l.level + 1 FROM levels l JOIN pg_constraint f ON f.confrelid = l.oid AND f.contype = 'f' AND f.conrelid <> f.confrelid
+                WHERE f.conrelid IN (SELECT oid FROM tables) AND l.level < (SELECT count(*) FROM tables))
+            SELECT t.relname FROM tables t JOIN levels l USING (oid) GROUP BY t.relname ORDER BY max(l.level), t.relname
+            """,
             Connection);
         command.Parameters.AddWithValue("schema", schemaName);
         using var reader = command.ExecuteReader();
