@@ -64,10 +64,10 @@ public class SystemDataContext(IDataContextRegistry dataContextRegistry, string 
 
     public void ImportAllData(string schemaName, string inputDir)
     {
-        foreach (var table in Tables(schemaName).Where(t => File.Exists(Path.Combine(inputDir, t + ".csv"))))
+        foreach (var file in Tables(schemaName).Select(t => Path.Combine(inputDir, t + ".csv")).Where(File.Exists))
         {
-            using var writer = Connection.BeginTextImport($"COPY {Quote(schemaName)}.{Quote(table)} FROM STDIN (FORMAT csv, HEADER)");
-            writer.Write(File.ReadAllText(Path.Combine(inputDir, table + ".csv")));
+            using var writer = Connection.BeginTextImport($"COPY {Quote(schemaName)}.{Quote(Path.GetFileNameWithoutExtension(file))} FROM STDIN (FORMAT csv, HEADER)");
+            writer.Write(File.ReadAllText(file));
         }
     }
 
