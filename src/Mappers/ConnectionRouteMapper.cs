@@ -58,18 +58,18 @@ public class ConnectionRouteMapper
         var tripId = _record.GetString(_ordTripId);
         var stopId = _record.GetString(_ordStopId);
         var stopSequence = _record.GetInteger(_ordStopSequence);
-        // Aimed times are required columns. TimeOnly.FromTimeSpan keeps only the time of day, so a
-        // value of 24 hours or more wraps into the next day, for example 25:10 becomes 01:10.
-        var aimedArrivalTime = TimeOnly.FromTimeSpan(_record.GetTimeSpan(_ordAimedArrivalTime));
-        var aimedDepartureTime = TimeOnly.FromTimeSpan(_record.GetTimeSpan(_ordAimedDepartureTime));
+        // Aimed times are required columns. Adding to TimeOnly.MinValue keeps only the time of day, so
+        // a value of 24 hours or more wraps into the next day, for example 25:10 becomes 01:10.
+        var aimedArrivalTime = TimeOnly.MinValue.Add(_record.GetTimeSpan(_ordAimedArrivalTime));
+        var aimedDepartureTime = TimeOnly.MinValue.Add(_record.GetTimeSpan(_ordAimedDepartureTime));
         var arrivalDelay = _record.GetNullableInteger(_ordArrivalDelay);
         var departureDelay = _record.GetNullableInteger(_ordDepartureDelay);
         // Expected times and delays may be null. A null stays null and is not replaced by the
         // aimed time.
         var rawExpectedArrivalTime = _record.GetNullableTimeSpan(_ordExpectedArrivalTime);
         var rawExpectedDepartureTime = _record.GetNullableTimeSpan(_ordExpectedDepartureTime);
-        var expectedArrivalTime = rawExpectedArrivalTime.HasValue ? TimeOnly.FromTimeSpan(rawExpectedArrivalTime.Value) : (TimeOnly?)null;
-        var expectedDepartureTime = rawExpectedDepartureTime.HasValue ? TimeOnly.FromTimeSpan(rawExpectedDepartureTime.Value) : (TimeOnly?)null;
+        var expectedArrivalTime = rawExpectedArrivalTime.HasValue ? TimeOnly.MinValue.Add(rawExpectedArrivalTime.Value) : (TimeOnly?)null;
+        var expectedDepartureTime = rawExpectedDepartureTime.HasValue ? TimeOnly.MinValue.Add(rawExpectedDepartureTime.Value) : (TimeOnly?)null;
         return new ConnectionRoute(routeId, routeName, routeType, tripId, stopId, stopSequence, aimedArrivalTime, aimedDepartureTime, expectedArrivalTime, expectedDepartureTime, arrivalDelay, departureDelay);
     }
 }

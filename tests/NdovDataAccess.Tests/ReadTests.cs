@@ -127,5 +127,7 @@ public class ReadTests(ReadFixture db) : IClassFixture<ReadFixture>
 
         Assert.Equal(("g502", "2001", new TimeOnly(8, 10), new TimeOnly(8, 12), 120), (connection.RouteId, connection.TripId, connection.AimedDepartureTime, connection.ExpectedDepartureTime, connection.DepartureDelay));
         Assert.Empty(await db.Read.LoadConnectionRoutesAsync("10003", "g501", new TimeSpan(8, 11, 0)));
+        // A departure past midnight (24:02 on journey 1003) is read as the time of day.
+        Assert.Equal(new TimeOnly(0, 2), Assert.Single(await db.Read.LoadConnectionRoutesAsync("10003", "g502", new TimeSpan(23, 0, 0))).AimedDepartureTime);
     }
 }
