@@ -143,7 +143,7 @@ public class NdovDataManagementServices(INdovDataContextFactory dataContextFacto
             var connection = (NpgsqlConnection)ctx.Database.GetDbConnection();
             if (connection.State != ConnectionState.Open) await ctx.Database.OpenConnectionAsync();
 
-            await ctx.Database.ExecuteSqlAsync($"CALL drop_partitions_older_than('2025-01-01');");
+            await ctx.Database.ExecuteSqlAsync($"CALL drop_partitions_older_than({DateOnly.FromDateTime(cutoff)});");
 
             // After deletion, run VACUUM to reclaim space and update stats
             var tablesToMaintain = new[]

@@ -68,8 +68,8 @@ public class ManagementTests(DatabaseFixture db) : IClassFixture<DatabaseFixture
             INSERT INTO ndov.unitmessage_elevator_dealstatus VALUES (1, 1), (2, 2);
             INSERT INTO ndov.unitmessage_elevator_extended_dealstatus VALUES (1, 1), (2, 2);
             CREATE TABLE ndov.passes (day date) PARTITION BY RANGE (day);
-            CREATE TABLE ndov.passes_2024 PARTITION OF ndov.passes FOR VALUES FROM ('2024-01-01') TO ('2025-01-01');
-            CREATE TABLE ndov.passes_2025 PARTITION OF ndov.passes FOR VALUES FROM ('2025-01-01') TO ('2026-01-01');
+            CREATE TABLE ndov.passes_old PARTITION OF ndov.passes FOR VALUES FROM ((current_date - interval '9 months')::date) TO ((current_date - interval '7 months')::date);
+            CREATE TABLE ndov.passes_new PARTITION OF ndov.passes FOR VALUES FROM ((current_date - interval '7 months')::date) TO ((current_date + interval '1 month')::date);
             """);
 
         var response = await db.Management.CleanupOldDataAsync();
@@ -84,6 +84,6 @@ public class ManagementTests(DatabaseFixture db) : IClassFixture<DatabaseFixture
             """));
         var partitions = db.Scalar("SELECT string_agg(inhrelid::regclass::text, ',') FROM pg_inherits WHERE inhparent = 'ndov.passes'::regclass");
         db.Execute("DROP TABLE ndov.passes");
-        Assert.Equal("ndov.passes_2025", partitions);
+        Assert.Equal("ndov.passes_new", partitions);
     }
 }
