@@ -169,9 +169,9 @@ public class NdovDataManagementServices(INdovDataContextFactory dataContextFacto
 
             response.Success = true;
         }
-        catch (Exception)
+        catch (Exception ex)
         {
-            Logger.LogError("An unexpected error occurred when executing CleanupOldDataAsync");
+            Logger.LogError(ex, "An unexpected error occurred when executing CleanupOldDataAsync");
 
             response.Success = false;
         }
