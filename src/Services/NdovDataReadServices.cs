@@ -201,6 +201,18 @@ public class NdovDataReadServices : NdovDataServiceBase, INdovDataReadServices
             for (int i = 0; i < futureStops.Count; i++)
             {
                 TripStopInfo futureStop = futureStops[i];
+                // Later stops add the scheduled gap from the previous future stop. This also
+                // happens for stops skipped because their id already exists, so the chain
+                // stays aligned with the schedule.
+                if (i > 0)
+                {
+                    TripStopInfo prev = futureStops[i - 1];
+                    TripStopInfo curr = futureStops[i];
+                    double timeDiff = (curr.ArrivalTime - prev.ArrivalTime).TotalMinutes;
+                    if (timeDiff <= 0) timeDiff = 1;
+                    lastArrivalDate = lastArrivalDate.AddMinutes(timeDiff);
+                }
+
                 if (stops.Add(futureStop.StopId))
                 {
                     // The clone keeps the sample's trip, route and vehicle fields. Only the
@@ -213,18 +225,6 @@ public class NdovDataReadServices : NdovDataServiceBase, INdovDataReadServices
                     newStop.StopSequence = futureStop.StopSequence;
                     newStop.StopName = futureStop.StopName;
                     newStop.ShapeDistTraveled = futureStop.ShapeDistTraveled;
-
-                    // Later stops add the scheduled gap from the previous future stop. This also
-                    // happens for stops skipped because their id already exists, so the chain
-                    // stays aligned with the schedule.
-                    if (i > 0)
-                    {
-                        TripStopInfo prev = futureStops[i - 1];
-                        TripStopInfo curr = futureStops[i];
-                        double timeDiff = (curr.ArrivalTime - prev.ArrivalTime).TotalMinutes;
-                        if (timeDiff <= 0) timeDiff = 1;
-                        lastArrivalDate = lastArrivalDate.AddMinutes(timeDiff);
-                    }
 
                     newStop.AimedArrivalDate = lastArrivalDate;
                     newStop.ExpectedArrivalDate = lastArrivalDate;

@@ -107,6 +107,13 @@ public class ReadTests(ReadFixture db) : IClassFixture<ReadFixture>
         await db.Write.SaveKv6PosInfoListAsync([Kv6("4012", 1001, "DEPARTURE", DateTime.UtcNow.AddSeconds(2), "10001", 233780, 581530, ReadFixture.Day)], "2026-12");
 
         Assert.Equal([("10003", At(8, 6)), ("10004", At(8, 12))], afterEnd.Select(x => (x.StopId, x.ExpectedArrivalDate)));
+
+        // A stop called at twice is listed once, and the gap to its second call still counts.
+        db.Execute("INSERT INTO ndov.stop_time VALUES ('QBUZZ:ServiceJourney:g501-1001', 5, '10003', '08:15', '08:15'), ('QBUZZ:ServiceJourney:g501-1001', 6, '10005', '08:20', '08:20'); REFRESH MATERIALIZED VIEW ndov.trip_stop_info");
+        var looped = await db.Read.LoadRawStopMonitoringListAsync(Rules, "QBUZZ", "1001", "4012", "10002");
+        db.Execute("DELETE FROM ndov.stop_time WHERE stop_sequence > 4; REFRESH MATERIALIZED VIEW ndov.trip_stop_info");
+
+        Assert.Equal([("10002", At(8, 5)), ("10003", At(8, 6)), ("10004", At(8, 12)), ("10005", At(8, 22))], looped.Select(x => (x.StopId, x.ExpectedArrivalDate)));
     }
 
     [Fact]
