@@ -166,12 +166,12 @@ public class NdovDataReadServices : NdovDataServiceBase, INdovDataReadServices
             if (stopIndexOfMonitoring != -1)
             {
                 FillStaticStopList(stopMonitoring, tripStopInfos, sampleStop);
-                // Runs after the list has been filled, so the last entry is the furthest scheduled
-                // stop, not the current one.
-                CleanupTripState(stopMonitoring);
-
                 sw.Stop();
             }
+
+            // Runs after the list has been filled, so the last entry is the furthest scheduled
+            // stop, not the current one; a trip whose stop is not in the schedule is checked too.
+            CleanupTripState(stopMonitoring);
         }
         catch (Exception ex)
         {
@@ -289,6 +289,18 @@ public class NdovDataReadServices : NdovDataServiceBase, INdovDataReadServices
 
     private void CleanupTripState(IList<RawStopMonitoring> stops)
     {
+        // Other trips, which may never be asked for again, follow the same rule, timed by their
+        // scheduled last arrival plus the delay of their cached stop.
+        string? currentTripId = stops.LastOrDefault()?.TripId;
+        foreach (var (tripId, cached) in TripState)
+        {
+            DateTimeOffset lastArrival = cached.DestinationArrivalDate + (cached.ExpectedArrivalDate - cached.AimedArrivalDate);
+            if (tripId != currentTripId && DateTimeHelper.GetCurrentMinuteDifferenceOnTimezone(lastArrival, _settings.TimeZoneInfo) < -10)
+            {
+                TripState.TryRemove(tripId, out _);
+            }
+        }
+
         if (stops.Count == 0)
         {
             return;

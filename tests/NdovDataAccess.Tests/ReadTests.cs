@@ -114,6 +114,13 @@ public class ReadTests(ReadFixture db) : IClassFixture<ReadFixture>
         db.Execute("DELETE FROM ndov.stop_time WHERE stop_sequence > 4; REFRESH MATERIALIZED VIEW ndov.trip_stop_info");
 
         Assert.Equal([("10002", At(8, 5)), ("10003", At(8, 6)), ("10004", At(8, 12)), ("10005", At(8, 22))], looped.Select(x => (x.StopId, x.ExpectedArrivalDate)));
+
+        // The cached stop is the returned live one: moved a day back, as if its trip ended, it is
+        // dropped when another trip is asked for, and the trip is no longer filled.
+        looped[0].ExpectedArrivalDate = looped[0].AimedArrivalDate = looped[0].DestinationArrivalDate = At(8, 5).AddDays(-1);
+        await db.Write.SaveKv6PosInfoListAsync([Kv6("4013", 1002, "DEPARTURE", DateTime.UtcNow, "10004", 233700, 582600, ReadFixture.Day)], "2026-12");
+        Assert.NotEmpty(await db.Read.LoadRawStopMonitoringListAsync(Rules, "QBUZZ", "1002", "4013"));
+        Assert.Empty(await db.Read.LoadRawStopMonitoringListAsync(Rules, "QBUZZ", "1001", "9999", "10002"));
     }
 
     [Fact]
