@@ -15,7 +15,7 @@ public static class Kv8DatedPassTimeExtensions
         this Kv8DatedPassTime thisItem)
     {
         // Read once so the direction shift below can test and use the same value.
-        var journeyPatternMode = (int)thisItem.LineDirection;
+        var lineDirection = (int)thisItem.LineDirection;
 
         // Only TimingPointDataOwnerCode is null-conditional here. The other enum conversions are
         // called directly on their values.
@@ -30,7 +30,7 @@ public static class Kv8DatedPassTimeExtensions
             UserStopCode = thisItem.UserStopCode,
             LocalServiceLevelCode = thisItem.LocalServiceLevelCode,
             JourneyPatternCode = thisItem.JourneyPatternCode,
-            LineDirection = journeyPatternMode > 0 ? journeyPatternMode - 1 : journeyPatternMode,
+            LineDirection = lineDirection > 0 ? lineDirection - 1 : lineDirection,
             LastUpdateTimeStamp = thisItem.LastUpdateTimeStamp,
             DestinationCode = thisItem.DestinationCode,
             IsTimingStop = thisItem.IsTimingStop,
