@@ -10,7 +10,6 @@ using Prireto.Integration.NDOV.DataAccess.PostgreSQL.Interfaces;
 using Prireto.Integration.NDOV.Interfaces;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
-using Npgsql;
 
 namespace Prireto.Integration.NDOV.DataAccess.PostgreSQL.Services;
 
@@ -140,7 +139,7 @@ public class NdovDataManagementServices(INdovDataContextFactory dataContextFacto
             // Opening the connection here keeps a single connection for the procedure call and
             // every VACUUM that follows, rather than letting EF open and close one for each
             // command.
-            var connection = (NpgsqlConnection)ctx.Database.GetDbConnection();
+            var connection = ctx.Database.GetDbConnection();
             if (connection.State != ConnectionState.Open) await ctx.Database.OpenConnectionAsync();
 
             await ctx.Database.ExecuteSqlAsync($"CALL drop_partitions_older_than({DateOnly.FromDateTime(cutoff)});");

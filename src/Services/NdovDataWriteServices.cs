@@ -70,7 +70,7 @@ public class NdovDataWriteServices : NdovDataServiceBase, INdovDataWriteServices
             // The key is the owner code, message date and message number together, so a message
             // sent again with the same three values updates the stored row instead of adding a
             // second one. Passing null statistics means this single save is not counted.
-            repo.StopMessages.AddOrUpdateWithKeys(item, new object[] { item.DataOwnerCode, item.MessageCodeDate, item.MessageCodeNumber }, (SyncStatistics)null);
+            repo.StopMessages.AddOrUpdateWithKeys(item, new object[] { item.DataOwnerCode, item.MessageCodeDate, item.MessageCodeNumber }, null);
             // Nothing is written until this call; AddOrUpdateWithKeys only stages the change on
             // the context.
             repo.SaveChanges();
@@ -100,7 +100,7 @@ public class NdovDataWriteServices : NdovDataServiceBase, INdovDataWriteServices
             var item = kv15StopMessage.ToKv15StopMessageDto();
             // Same composite key as the synchronous version, so both paths update the same row for
             // a repeated message.
-            repo.StopMessages.AddOrUpdateWithKeys(item, new object[] { item.DataOwnerCode, item.MessageCodeDate, item.MessageCodeNumber }, (SyncStatistics)null);
+            repo.StopMessages.AddOrUpdateWithKeys(item, new object[] { item.DataOwnerCode, item.MessageCodeDate, item.MessageCodeNumber }, null);
             await repo.SaveChangesAsync();
 
             stopWatch.Stop();
