@@ -139,8 +139,7 @@ namespace Prireto.Integration.NDOV.DataAccess.PostgreSQL.AppCode
 
                         while (await reader.ReadAsync())
                         {
-                            var ts = reader.ToTripStopInfo(rules);
-                            result.Add(ts);
+                            result.Add(reader.ToTripStopInfo(rules));
                         } 
                         return result;
                     }
@@ -173,8 +172,7 @@ namespace Prireto.Integration.NDOV.DataAccess.PostgreSQL.AppCode
 
                         while (await reader.ReadAsync())
                         {
-                            var ts = reader.ToStopByRoute(rules);
-                            result.Add(ts);
+                            result.Add(reader.ToStopByRoute(rules));
                         } 
                         return result;
                     }
@@ -201,8 +199,7 @@ namespace Prireto.Integration.NDOV.DataAccess.PostgreSQL.AppCode
 
                         while (await reader.ReadAsync())
                         {
-                            var ts = reader.ToStopByRoute(rules);
-                            result.Add(ts);
+                            result.Add(reader.ToStopByRoute(rules));
                         } 
                         return result;
                     }
@@ -226,8 +223,7 @@ namespace Prireto.Integration.NDOV.DataAccess.PostgreSQL.AppCode
 
                         while (await reader.ReadAsync())
                         {
-                            var ts = reader.ToRouteDestination(rules);
-                            result.Add(ts);
+                            result.Add(reader.ToRouteDestination(rules));
                         } 
                         return result;
                     }
@@ -265,8 +261,7 @@ namespace Prireto.Integration.NDOV.DataAccess.PostgreSQL.AppCode
                         var mapper = new VehiclePositionMapper(reader);
                         while (await reader.ReadAsync())
                         {
-                            var vp = mapper.Map(reader);
-                            result.Add(vp);
+                            result.Add(mapper.Map(reader));
                         }
                         return result;
                     }
@@ -299,8 +294,7 @@ namespace Prireto.Integration.NDOV.DataAccess.PostgreSQL.AppCode
                         var mapper = new RawStopMonitoringMapper(reader, timezoneKey);
                         while (await reader.ReadAsync())
                         {
-                            var sm = mapper.Map(reader, rules);
-                            result.Add(sm);
+                            result.Add(mapper.Map(reader, rules));
                         }
                         return result;
                     }
@@ -326,7 +320,7 @@ namespace Prireto.Integration.NDOV.DataAccess.PostgreSQL.AppCode
             // Stops are looked up by vehicle only; the route id is not passed on.
             var stops = await DoLoadShapeStopInfoAsync(vehicleNumber, rules);
 
-            var result = new ShapeJourneyStop()
+            return new ShapeJourneyStop()
             {
                 AgencyId = agencyId,
                 TripId = tripId,
@@ -334,8 +328,6 @@ namespace Prireto.Integration.NDOV.DataAccess.PostgreSQL.AppCode
                 Shapes = shapes,
                 Stops = stops,
             };
-            
-            return result;
         }
         
         /// <summary>
@@ -363,8 +355,7 @@ namespace Prireto.Integration.NDOV.DataAccess.PostgreSQL.AppCode
                         var mapper = new ConnectionRouteMapper(reader);
                         while (await reader.ReadAsync())
                         {
-                            var sm = mapper.Map(reader);
-                            result.Add(sm);
+                            result.Add(mapper.Map(reader));
                         }
                         return result;
                     }
@@ -392,8 +383,7 @@ namespace Prireto.Integration.NDOV.DataAccess.PostgreSQL.AppCode
                         var mapper = new ShapeInfoMapper(reader);
                         while (await reader.ReadAsync())
                         {
-                            var sm = mapper.Map(reader);
-                            result.Add(sm);
+                            result.Add(mapper.Map(reader));
                         }
                         return result;
                     }
@@ -418,8 +408,7 @@ namespace Prireto.Integration.NDOV.DataAccess.PostgreSQL.AppCode
                         var mapper = new ShapeStopInfoMapper(reader);
                         while (await reader.ReadAsync())
                         {
-                            var sm = mapper.Map(reader, rules);
-                            result.Add(sm);
+                            result.Add(mapper.Map(reader, rules));
                         }
                         return result;
                     }

@@ -30,10 +30,7 @@ public static class Kv6PosInfoExtensions
         {
             // The converter takes both coordinates as one space-separated string, for example
             // "155000 463000".
-            var (_latitude, _longitude) = CoordinateHelper.Transform($"{thisItem.RDX.Value} {thisItem.RDY.Value}");
-
-            latitude = _latitude;
-            longitude = _longitude;
+            (latitude, longitude) = CoordinateHelper.Transform($"{thisItem.RDX.Value} {thisItem.RDY.Value}");
         }
 
         var dto = new Kv6PosInfoDto

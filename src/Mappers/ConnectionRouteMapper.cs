@@ -1,5 +1,4 @@
 using System.Data;
-using System.Linq.Expressions;
 using Prireto.Common.Core.Extensions;
 using Prireto.Common.DataAccess;
 using Prireto.Integration.NDOV.Domain.API;

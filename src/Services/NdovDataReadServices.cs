@@ -47,11 +47,7 @@ public class NdovDataReadServices : NdovDataServiceBase, INdovDataReadServices
 
         // Only one row per stop id is kept. Because the ordering inside a group uses the grouping
         // key itself, which row survives follows the order the query returned them in.
-        var list = items.GroupBy(x => x.StopId).Select(g =>
-        {
-            RouteDestination first = g.OrderBy(s => s.StopId).First();
-            return first;
-        }).ToList();
+        var list = items.GroupBy(x => x.StopId).Select(g => g.OrderBy(s => s.StopId).First()).ToList();
 
         return ListExtensions.OrderByNumberFirst(list, x => x.StopId);
     }
@@ -61,11 +57,7 @@ public class NdovDataReadServices : NdovDataServiceBase, INdovDataReadServices
         await using var repo = DataContextFactory.Create(nameof(LoadTripStopInfosAsync));
         var tripStopInfos = await repo.LoadTripStopInfosAsync(journeyNumber, rules, "");
 
-        var list = tripStopInfos.GroupBy(x => x.StopId).Select(g =>
-        {
-            TripStopInfo first = g.OrderBy(s => s.StopId).First();
-            return first;
-        }).Select(x => new TripStopInfo
+        var list = tripStopInfos.GroupBy(x => x.StopId).Select(g => g.OrderBy(s => s.StopId).First()).Select(x => new TripStopInfo
         {
             StopId = x.StopId,
             StopName = x.StopId + " - " + x.StopName
@@ -84,11 +76,7 @@ public class NdovDataReadServices : NdovDataServiceBase, INdovDataReadServices
         string[] tripIds = destinations.Select(d => d.TripId).ToArray();
         IList<StopByRoute> tripStopInfos = await repo.LoadTripStopInfosByTripsAsync(tripIds, rules);
 
-        var list = tripStopInfos.GroupBy(x => x.StopId).Select(g =>
-        {
-            StopByRoute first = g.OrderBy(s => s.StopId).First();
-            return first;
-        }).ToList();
+        var list = tripStopInfos.GroupBy(x => x.StopId).Select(g => g.OrderBy(s => s.StopId).First()).ToList();
 
         return ListExtensions.OrderByNumberFirst(list, x => x.StopId);
     }
@@ -98,11 +86,7 @@ public class NdovDataReadServices : NdovDataServiceBase, INdovDataReadServices
         await using var repo = DataContextFactory.Create(nameof(LoadTripStopInfosByAllLinesAsync));
         IList<StopByRoute> tripStopInfos = await repo.LoadTripStopInfosAllLinesAsync(rules);
 
-        var list = tripStopInfos.GroupBy(x => x.StopId).Select(g =>
-        {
-            StopByRoute first = g.OrderBy(s => s.StopId).First();
-            return first;
-        }).ToList();
+        var list = tripStopInfos.GroupBy(x => x.StopId).Select(g => g.OrderBy(s => s.StopId).First()).ToList();
 
         return ListExtensions.OrderByNumberFirst(list, x => x.StopId);
     }
@@ -110,9 +94,7 @@ public class NdovDataReadServices : NdovDataServiceBase, INdovDataReadServices
     public async Task<IList<VehiclePosition>> LoadVehiclePositionsAsync(string? vehicleNumber = null)
     {
         await using var repo = DataContextFactory.Create(nameof(LoadVehiclePositionsAsync));
-        IList<VehiclePosition> vehiclePositions = await repo.LoadVehiclePositionsAsync(vehicleNumber);
-
-        return vehiclePositions;
+        return await repo.LoadVehiclePositionsAsync(vehicleNumber);
     }
 
     public async Task<IList<RawStopMonitoring>> LoadRawStopMonitoringListAsync(IDictionary<string, string> rules, string agencyId, string tripId, string? vehicleNumber, string? stopId = null, bool includeStaticStops = true)
@@ -133,17 +115,13 @@ public class NdovDataReadServices : NdovDataServiceBase, INdovDataReadServices
     public async Task<ShapeJourneyStop?> LoadShapeJourneyStopAsync(IDictionary<string, string> rules, string routeId, string vehicleNumber)
     {
         await using var repo = DataContextFactory.Create(nameof(LoadShapeJourneyStopAsync));
-        ShapeJourneyStop? journeyStop = await repo.LoadShapeJourneyStopAsync(routeId, vehicleNumber, rules);
-
-        return journeyStop;
+        return await repo.LoadShapeJourneyStopAsync(routeId, vehicleNumber, rules);
     }
 
     public async Task<IList<ConnectionRoute>> LoadConnectionRoutesAsync(string stopId, string routeId, TimeSpan arrivalTime)
     {
         await using var repo = DataContextFactory.Create(nameof(LoadConnectionRoutesAsync));
-        IList<ConnectionRoute> list = await repo.LoadConnectionRoutesAsync(stopId, routeId, arrivalTime);
-
-        return list;
+        return await repo.LoadConnectionRoutesAsync(stopId, routeId, arrivalTime);
     }
 
     private async Task CheckStopsMonitoringConnectionAsync(List<RawStopMonitoring> stopMonitoring, string tripId, IDictionary<string, string> rules)
@@ -207,8 +185,7 @@ public class NdovDataReadServices : NdovDataServiceBase, INdovDataReadServices
                 if (i > 0)
                 {
                     TripStopInfo prev = futureStops[i - 1];
-                    TripStopInfo curr = futureStops[i];
-                    double timeDiff = (curr.ArrivalTime - prev.ArrivalTime).TotalMinutes;
+                    double timeDiff = (futureStop.ArrivalTime - prev.ArrivalTime).TotalMinutes;
                     if (timeDiff <= 0) timeDiff = 1;
                     lastArrivalDate = lastArrivalDate.AddMinutes(timeDiff);
                 }
@@ -275,8 +252,7 @@ public class NdovDataReadServices : NdovDataServiceBase, INdovDataReadServices
                 return null;
             }
 
-            RawStopMonitoring clone = stop.Clone();
-            return clone;
+            return stop.Clone();
         }
 
         // The last live row is taken as the trip's current position and cached for later calls.
