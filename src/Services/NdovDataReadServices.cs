@@ -1,5 +1,4 @@
 using System.Collections.Concurrent;
-using System.Diagnostics;
 using Prireto.Common.Core;
 using Prireto.Common.Core.Extensions;
 using Prireto.Common.Core.Utils;
@@ -126,7 +125,6 @@ public class NdovDataReadServices : NdovDataServiceBase, INdovDataReadServices
 
     private async Task CheckStopsMonitoringConnectionAsync(List<RawStopMonitoring> stopMonitoring, string tripId, IDictionary<string, string> rules)
     {
-        Stopwatch sw = Stopwatch.StartNew();
         RawStopMonitoring? sampleStop = GetSampleStop(stopMonitoring, tripId);
         if (sampleStop == null)
         {
@@ -144,7 +142,6 @@ public class NdovDataReadServices : NdovDataServiceBase, INdovDataReadServices
             if (stopIndexOfMonitoring != -1)
             {
                 FillStaticStopList(stopMonitoring, tripStopInfos, sampleStop);
-                sw.Stop();
             }
 
             // Runs after the list has been filled, so the last entry is the furthest scheduled

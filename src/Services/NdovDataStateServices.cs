@@ -67,12 +67,8 @@ public class NdovDataStateServices : NdovDataServiceBase, INdovDataStateServices
   /// </summary>
   /// <returns></returns>
   public async Task<Response<IList<Kv6PosInfoDto>>> LoadPosInfoListAsync() {
-    // This version writes no debug timing log. The stopwatch result goes unused, and only errors
-    // are logged.
+    // This version writes no debug timing log; only errors are logged.
     try {
-      System.Diagnostics.Stopwatch stopwatch = new();
-      stopwatch.Start();
-
       await using var repo = DataContextFactory.Create(nameof(LoadPosInfoListAsync));
 
       var posInfoList = await repo.PosInfoList
@@ -81,7 +77,6 @@ public class NdovDataStateServices : NdovDataServiceBase, INdovDataStateServices
         .Select(x => x.OrderByDescending(y => y.Timestamp).First())
         .ToListAsync();
 
-      stopwatch.Stop();
       return Response<IList<Kv6PosInfoDto>>.Success(posInfoList, "", nameof(LoadPosInfoListAsync));
     } catch (Exception exc) {
       _logger.LogError(exc, "Error on LoadPosInfoListAsync with exception [{exceptionMessage}]", exc.Message);
@@ -165,9 +160,6 @@ public class NdovDataStateServices : NdovDataServiceBase, INdovDataStateServices
   /// <returns></returns>
   public Response<Kv6PosInfoDto> GetLatestOnPosInfoByVehicleNo(string vehicleNo) {
     try {
-      System.Diagnostics.Stopwatch stopwatch = new();
-      stopwatch.Start();
-
       using var repo = DataContextFactory.Create(nameof(GetLatestOnPosInfoByVehicleNo));
 
       // This skips "END" messages, so the result is the newest message sent while the vehicle is
@@ -178,11 +170,9 @@ public class NdovDataStateServices : NdovDataServiceBase, INdovDataStateServices
       // Unlike GetPosInfoByVehicleNo, a missing vehicle here gives an Info response with a message
       // instead of a plain success. Callers must treat the two outcomes differently.
       if (posInfo == null) {
-        stopwatch.Stop();
         return Response<Kv6PosInfoDto>.Info(new Kv6PosInfoDto(), $"Vehicle {vehicleNo} not found", nameof(GetLatestOnPosInfoByVehicleNo));
       }
 
-      stopwatch.Stop();
       return Response<Kv6PosInfoDto>.Success(posInfo, "", nameof(GetLatestOnPosInfoByVehicleNo));
     } catch (Exception exc) {
       _logger.LogError(exc, "Error on GetPosInfoByVehicleNo -> [{vehicleNo}] with exception [{exceptionMessage}]", vehicleNo, exc.Message);
@@ -197,19 +187,14 @@ public class NdovDataStateServices : NdovDataServiceBase, INdovDataStateServices
   /// <returns></returns>
   public async Task<Response<Kv6PosInfoDto>> GetLatestOnPosInfoByVehicleNoAsync(string vehicleNo) {
     try {
-      System.Diagnostics.Stopwatch stopwatch = new();
-      stopwatch.Start();
-
       await using var repo = DataContextFactory.Create(nameof(GetLatestOnPosInfoByVehicleNoAsync));
 
       var posInfo = await repo.PosInfoList.OrderByDescending(x => x.Timestamp)
         .FirstOrDefaultAsync(x => x.VehicleNumber == vehicleNo && !x.MessageType.Equals("END"));
 
       if (posInfo == null) {
-        stopwatch.Stop();
         return Response<Kv6PosInfoDto>.Info(new Kv6PosInfoDto(), $"Vehicle {vehicleNo} not found", nameof(GetLatestOnPosInfoByVehicleNoAsync));
       } else {
-        stopwatch.Stop();
         return Response<Kv6PosInfoDto>.Success(posInfo, "", nameof(GetLatestOnPosInfoByVehicleNoAsync));
       }
     } catch (Exception exc) {
@@ -225,9 +210,6 @@ public class NdovDataStateServices : NdovDataServiceBase, INdovDataStateServices
   /// <returns></returns>
   public Response<IList<Kv6PosInfoDto>> GetLatestOnAndOffPosInfoByVehicleNo(string vehicleNo) {
     try {
-      System.Diagnostics.Stopwatch stopwatch = new();
-      stopwatch.Start();
-
       using var repo = DataContextFactory.Create(nameof(GetLatestOnAndOffPosInfoByVehicleNo));
 
       // The first element is always the newest non-"END" message. The second is there only when an
@@ -237,7 +219,6 @@ public class NdovDataStateServices : NdovDataServiceBase, INdovDataStateServices
         .FirstOrDefault(x => x.VehicleNumber == vehicleNo && !x.MessageType.Equals("END"));
 
       if (posInfo == null) {
-        stopwatch.Stop();
         // The not-found result is an Info response with an empty list, not an error.
         return Response<IList<Kv6PosInfoDto>>.Info(new List<Kv6PosInfoDto>(), $"Vehicle {vehicleNo} not found", nameof(GetLatestOnAndOffPosInfoByVehicleNo));
       }
@@ -253,7 +234,6 @@ public class NdovDataStateServices : NdovDataServiceBase, INdovDataStateServices
         result.Add(offPosInfo);
       }
 
-      stopwatch.Stop();
       return Response<IList<Kv6PosInfoDto>>.Success(result, "", nameof(GetLatestOnAndOffPosInfoByVehicleNo));
     } catch (Exception exc) {
       _logger.LogError(exc, "Error on GetPosInfoByVehicleNo -> [{vehicleNo}] with exception [{exceptionMessage}]", vehicleNo, exc.Message);
@@ -268,9 +248,6 @@ public class NdovDataStateServices : NdovDataServiceBase, INdovDataStateServices
   /// <returns></returns>
   public async Task<Response<IList<Kv6PosInfoDto>>> GetLatestOnAndOffPosInfoByVehicleNoAsync(string vehicleNo) {
     try {
-      System.Diagnostics.Stopwatch stopwatch = new();
-      stopwatch.Start();
-
       await using var repo = DataContextFactory.Create(nameof(GetLatestOnAndOffPosInfoByVehicleNoAsync));
 
       // Same two-step lookup as the sync version. The "END" query runs only after an active
@@ -279,7 +256,6 @@ public class NdovDataStateServices : NdovDataServiceBase, INdovDataStateServices
         .FirstOrDefaultAsync(x => x.VehicleNumber == vehicleNo && !x.MessageType.Equals("END"));
 
       if (posInfo == null) {
-        stopwatch.Stop();
         return Response<IList<Kv6PosInfoDto>>.Info(new List<Kv6PosInfoDto>(), $"Vehicle {vehicleNo} not found", nameof(GetLatestOnAndOffPosInfoByVehicleNoAsync));
       } else {
         List<Kv6PosInfoDto> result = new() { posInfo };
@@ -291,7 +267,6 @@ public class NdovDataStateServices : NdovDataServiceBase, INdovDataStateServices
           result.Add(offPosInfo);
         }
 
-        stopwatch.Stop();
         return Response<IList<Kv6PosInfoDto>>.Success(result, "", nameof(GetLatestOnAndOffPosInfoByVehicleNoAsync));
       }
     } catch (Exception exc) {
