@@ -508,7 +508,7 @@ namespace Prireto.Integration.NDOV.DataAccess.PostgreSQL.AppCode
         {
             await using var connection = await this.GetOpenNpgsqlDataSourceConnectionAsync();
             // The timetable loaders below each truncate their table and refill it from the data
-            // objects, with no transaction shown around them, so readers may see an empty table
+            // objects, with no transaction around them, so readers may see an empty table
             // while a load runs.
             await new BulkInsertBuilder<Route>(connection)
                 .Schema(SchemaName)

@@ -134,7 +134,7 @@ public class RawStopMonitoringMapper
         var destinationName = dataRecord.GetString(_ordDestinationName);
         var tripHeadsign = dataRecord.GetNullableString(_ordTripHeadsign);
         var stopId = dataRecord.GetString(_ordStopId);
-        // Only the stop name is normalised with the rules. The false flag is passed as it stands.
+        // Only the stop name is normalised with the rules.
         var stopName = dataRecord.GetString(_ordStopName).Normalize(rules, false);
         var stopPlatformName = dataRecord.GetNullableString(_ordPlatformName);
         var stopSequence = dataRecord.GetInteger(_ordStopSequence);

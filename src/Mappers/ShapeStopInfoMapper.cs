@@ -28,7 +28,7 @@ public class ShapeStopInfoMapper
     }
 
     /// <summary>
-    /// rules are used only to normalise the stop name, and the false flag is passed as it stands.
+    /// rules are used only to normalise the stop name.
     /// </summary>
     public ShapeStopInfo Map(IDataRecord dataRecord, IDictionary<string, string> rules)
     {
